@@ -1,9 +1,11 @@
 using Talrotro.OfficeTools.DataModel;
 using Talrotro.OfficeTools.DataModel.Basv;
 using Talrotro.Util;
+using Talrotro.Api.FavoriteFieldsProxyService.Utils;
 using System;
 using System.Collections.Specialized;
 using System.Diagnostics;
+using BASRouterType = Talrotro.Api.FavoriteFieldsProxyService.FavoriteFieldsProxyConfig.BASRouterType;
 
 namespace Talrotro.Api.FavoriteFieldsProxyService
 {
@@ -45,20 +47,18 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
 
                 if ((val = config.Get("FavoriteFieldsServiceProxyRequestTimeout")) != null)
                 {
-                    // A value that cannot be parsed does not keep the default, because TryParse
-                    // writes 0 on failure and the timeout becomes 0.
-                    int.TryParse(val, out requestTimeout);
+                    // A value that cannot be parsed keeps the default.
+                    requestTimeout = int.TryParse(val, out int timeout) ? timeout : requestTimeout;
                 }
 
                 if ((val = config.Get("FavoriteFieldsServiceProxyBASServiceVersionMajor")) != null)
                 {
-                    // A failed byte parse, for example "300", also sets the version to 0 rather
-                    // than keeping the default.
-                    byte.TryParse(val, out basSvcVrs_MAJR);
+                    // A failed byte parse, for example "300", also keeps the default.
+                    basSvcVrs_MAJR = byte.TryParse(val, out byte versionMajor) ? versionMajor : basSvcVrs_MAJR;
                 }
                 if ((val = config.Get("FavoriteFieldsServiceProxyBASServiceVersionMinor")) != null)
                 {
-                    byte.TryParse(val, out basSvcVrs_MINR);
+                    basSvcVrs_MINR = byte.TryParse(val, out byte versionMinor) ? versionMinor : basSvcVrs_MINR;
                 }
                 if ((val = config.Get("FavoriteFieldsServiceProxyBASRouter")) != null)
                 {

@@ -12,6 +12,12 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Utils
             get { return _logTraceLevel; }
             set { _logTraceLevel = value; }
         }
+        private static string _logResource;
+        public static string LogResource
+        {
+            get { return _logResource; }
+            set { _logResource = value; }
+        }
         /// <summary>
         /// Just a smidgeon of patience - this is a straight-forward implementation of the impossible task
         /// of thread safe logging ...
@@ -65,6 +71,17 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Utils
             {
                 // Bit me
             }
+        }
+
+        /// <summary>
+        /// Writes the message and the exception to LogResource
+        /// </summary>
+        /// <param name="traceLevel"></param>
+        /// <param name="msg"></param>
+        /// <param name="ex"></param>
+        public static void SafeWrite(TraceLevel traceLevel, String msg, Exception ex)
+        {
+            SafeWrite(traceLevel, _logResource, msg + ": " + ex);
         }
 
         public static string TimeStamp
