@@ -33,8 +33,8 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
         private class AsyncStateManagedItem<KMI,TMI>
         {
             /// <summary>
-            /// The deadline is taken from the local clock when the item is added, so a change to
-            /// the wall clock moves when items expire.
+            /// The deadline is taken from the UTC clock when the item is added, so a daylight-saving
+            /// switch does not move when items expire; a change to the system clock still does.
             /// </summary>
             public readonly DateTime Deadline;
             public readonly TMI CallerState;
@@ -53,7 +53,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
                 UniqueId = uniqueId;
                 // A timeout of 0 or less gives a deadline that has already passed, so the next
                 // timer pass expires the item.
-                Deadline = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
+                Deadline = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
                 Expired = expired;
                 RemoveItem = false;
                 IsTimeout = false;
@@ -146,18 +146,13 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
                 }
                 // Add managed item to dictionary
                 _requestsInProcess.Add(uniqueId, new AsyncStateManagedItem<K,T>(uniqueId,state, timeoutMilliseconds, Expired));
+                // Inform timer callback that dictionary has been updated
+                // #2 Scenario
+                // Dispose disposes the timer while it holds this lock, so re-arming the timer
+                // inside the lock keeps Dispose from running between the add and the Change.
+                // We must also set _doShutdown = true when shutting down the container to avoid a flush scenario
+                _timer.Change(_lazyCleanupInterval,_lazyCleanupInterval);
             }
-            // Inform timer callback that dictionary has been updated
-            // #2 Scenario
-            // If a lock happened < 100ms before we entered it here
-            // the timer callback may have returned before entering lock (our callback) - 
-            // and OS may also have destructed delegate before we obtain a lock.
-            // this would make the call to _timer.Change a no-op (we won't call back for up to 
-            // 100 ms and no process will exist after 100ms to process outstanding requests. Thus,
-            // we must lock to ensure atomicity (make sure lock above is released, wait for timer 
-            // callback to complete, and the change the callback so that it
-            // is reinitialized). We must also set _doShutdown = true when shutting down the container to avoid a flush scenario
-            _timer.Change(_lazyCleanupInterval,_lazyCleanupInterval);
         }
         
         /// <summary>
@@ -253,9 +248,11 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
         /// <returns>false if uniqueId is not found in the cache</returns>
         public bool Remove(K uniqueId)
         {
-            // For a value-type T, default(T) boxed is never null, so this returns true even when
-            // the id is absent.
-            return GetItem(uniqueId, true) != null;
+            // For a value-type T, default(T) boxed is never null, so the key is looked up first.
+            lock (_synchObj)
+            {
+                return _requestsInProcess.ContainsKey(uniqueId) && GetItem(uniqueId, true) != null;
+            }
         }
 
         #region IDisposable Implementation
@@ -416,7 +413,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
                     {
                         if (!_doShutdown)
                         {
-                            getNextCallbackMilliseconds = ProcessAllWaiters(DateTime.Now);
+                            getNextCallbackMilliseconds = ProcessAllWaiters(DateTime.UtcNow);
                         }
                     }
                     catch (Exception)
@@ -428,18 +425,25 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
             finally
             {
                 // The lock is released before the timer is re-armed, and no re-arm happens after
-                // shutdown.
+                // shutdown. Dispose may still dispose the timer after the shutdown check.
                 if (isTimerSynchObjLocked) Monitor.Exit(_timerSynchObj);
-                if (!_doShutdown)
+                try
                 {
-                    if (isTimerSynchObjLocked)
+                    if (!_doShutdown)
                     {
-                        _timer.Change(getNextCallbackMilliseconds, _lazyCleanupInterval);
+                        if (isTimerSynchObjLocked)
+                        {
+                            _timer.Change(getNextCallbackMilliseconds, _lazyCleanupInterval);
+                        }
+                        else  // callback collision
+                        {
+                            _timer.Change(100, _lazyCleanupInterval);
+                        }
                     }
-                    else  // callback collision
-                    {
-                        _timer.Change(100, _lazyCleanupInterval);
-                    }
+                }
+                catch (ObjectDisposedException)
+                {
+                    // disposed between the shutdown check and the re-arm
                 }
             }
         }

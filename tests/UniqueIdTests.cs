@@ -18,6 +18,12 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Tests
             Assert.False(id.Equals(guid.ToString("N").ToUpperInvariant()));
             Assert.False(id.Equals(new UniqueId()));
             Assert.Equal(guid.GetHashCode(), id.GetHashCode());
+
+            UniqueId none = null;
+            Assert.True(none == null);
+            Assert.False(none != null);
+            Assert.True(none != id);
+            Assert.False(none == guid);
         }
     }
 }

@@ -170,6 +170,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Async
                 }
                 _response = response;
                 _ex = ex;
+                _isError = (ex != null);
                 _isCompleted = true;
                 _completedSynchronously = completedSynchronously;
                 // A synchronous completion creates the event already, so a waiter that arrives
@@ -179,10 +180,6 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Async
                     _waitHandle = new ManualResetEvent(false);
                 }
             }
-            // This is set outside the lock, so a reader on another thread can briefly see
-            // IsCompleted true while IsError is still false.
-            _isError = (ex != null);
-
             // The callback is skipped for synchronous completion, because the caller is expected
             // to check CompletedSynchronously itself.
             if (!_completedSynchronously && _asyncCallback != null)

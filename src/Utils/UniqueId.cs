@@ -48,14 +48,13 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Utils
 
         public static bool operator == (UniqueId u1, object u2)
         {
-            // A null left operand gives false for both == and !=, so "null == null" and "null !=
-            // x" are both false.
-            if ((object)u1 == null) return false;
+            // A null left operand equals only null.
+            if ((object)u1 == null) return u2 == null;
             return u1.Equals(u2);
         }
         public static bool operator != (UniqueId u1, object u2)
         {
-            if ((object)u1 == null) return false;
+            if ((object)u1 == null) return u2 != null;
             return (u1.Equals(u2) == false);
         }
         /// <summary>
