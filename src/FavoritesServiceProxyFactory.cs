@@ -31,9 +31,9 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
         {
             requestTimeout = 15000;
             // set defaults
-            string basSvcNm = "flstrpaassvc";
-            byte basSvcVrs_MAJR = 1;
-            byte basSvcVrs_MINR = 4;
+            string basServiceName = "flstrpaassvc";
+            byte basServiceVersionMajor = 1;
+            byte basServiceVersionMinor = 4;
             BASRouterType basRouter = BASRouterType.Node;
             try
             {
@@ -42,7 +42,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
                 
                 if ((val = config.Get("FavoriteFieldsServiceProxyBASServiceName")) != null)
                 {
-                    basSvcNm = val;
+                    basServiceName = val;
                 }
 
                 if ((val = config.Get("FavoriteFieldsServiceProxyRequestTimeout")) != null)
@@ -54,11 +54,11 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
                 if ((val = config.Get("FavoriteFieldsServiceProxyBASServiceVersionMajor")) != null)
                 {
                     // A failed byte parse, for example "300", also keeps the default.
-                    basSvcVrs_MAJR = byte.TryParse(val, out byte versionMajor) ? versionMajor : basSvcVrs_MAJR;
+                    basServiceVersionMajor = byte.TryParse(val, out byte versionMajor) ? versionMajor : basServiceVersionMajor;
                 }
                 if ((val = config.Get("FavoriteFieldsServiceProxyBASServiceVersionMinor")) != null)
                 {
-                    basSvcVrs_MINR = byte.TryParse(val, out byte versionMinor) ? versionMinor : basSvcVrs_MINR;
+                    basServiceVersionMinor = byte.TryParse(val, out byte versionMinor) ? versionMinor : basServiceVersionMinor;
                 }
                 if ((val = config.Get("FavoriteFieldsServiceProxyBASRouter")) != null)
                 {
@@ -74,7 +74,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
                 LoggerFacade.SafeWrite(TraceLevel.Error, "Failed to read data from the configuration file", ex);
             }
 
-            return new ServiceInformation(basRouter, basSvcNm, basSvcVrs_MAJR, basSvcVrs_MINR);
+            return new ServiceInformation(basRouter, basServiceName, basServiceVersionMajor, basServiceVersionMinor);
         }
         #endregion
     }
