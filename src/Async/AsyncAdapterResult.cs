@@ -166,7 +166,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Async
                 // callback and the event fire at most once.
                 if (_isCompleted)
                 {
-                    return false; ;
+                    return false;
                 }
                 _response = response;
                 _ex = ex;

@@ -5,11 +5,11 @@ using System.Xml.Schema;
 namespace Talrotro.Api.FavoriteFieldsProxyService.Utils
 {
     /// <summary>
-    /// Xml Validator which uses XmlSchemaCollection to validate Xml
+    /// Xml Validator which uses XmlSchemaSet to validate Xml
     /// </summary>
     internal sealed class XmlValidator
     {
-        readonly XmlSchemaSet _xmlSchemaCollection;
+        readonly XmlSchemaSet _xmlSchemaSet;
 
         /// <summary>
         /// Create a validator given the namespace and uri of the schema to be read and used in validation
@@ -18,11 +18,11 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Utils
         /// <param name="urlSchema"> the url of schema to be read and used in validation </param>
         public XmlValidator (string urnService, string urlSchema)
         {
-            _xmlSchemaCollection = new XmlSchemaSet();
+            _xmlSchemaSet = new XmlSchemaSet();
 
             // XmlSchemaSet.Add loads the schema from the URL immediately, so an unreachable
             // location throws at construction.
-            _xmlSchemaCollection.Add(urnService, urlSchema);
+            _xmlSchemaSet.Add(urnService, urlSchema);
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Utils
         /// </summary>
         public XmlValidator (string[] urnService, string[] urlSchema)
         {
-            _xmlSchemaCollection = new XmlSchemaSet();
+            _xmlSchemaSet = new XmlSchemaSet();
 
             // If the two arrays are null or of different lengths, nothing is added and the
             // validator accepts no schema.
@@ -38,7 +38,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Utils
             {
                 for (int i = 0; i < urnService.Length; i++)
                 {
-                    _xmlSchemaCollection.Add(urnService[i],urlSchema[i]);
+                    _xmlSchemaSet.Add(urnService[i],urlSchema[i]);
                 }
             }
         }
@@ -48,9 +48,9 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Utils
         /// </summary>
         public void Add(string urnService, string urlSchema)
         {
-            if (_xmlSchemaCollection != null)
+            if (_xmlSchemaSet != null)
             {
-                _xmlSchemaCollection.Add(urnService, urlSchema);
+                _xmlSchemaSet.Add(urnService, urlSchema);
             }
         }
 
@@ -66,14 +66,14 @@ namespace Talrotro.Api.FavoriteFieldsProxyService.Utils
             try
             {
                 sr = new StringReader(xmlFragment);
-                XmlReaderSettings er = new XmlReaderSettings();
+                XmlReaderSettings readerSettings = new XmlReaderSettings();
 
                 // Validation errors throw XmlSchemaValidationException, because no
                 // ValidationEventHandler is attached.
-                er.Schemas.Add(_xmlSchemaCollection);
-                er.ValidationType = ValidationType.Schema;
+                readerSettings.Schemas.Add(_xmlSchemaSet);
+                readerSettings.ValidationType = ValidationType.Schema;
 
-                r = XmlReader.Create(sr, er);
+                r = XmlReader.Create(sr, readerSettings);
                 // Reading only the first element with ReadOuterXml validates that element alone,
                 // and any content after it is never read.
                 r.MoveToContent();
