@@ -401,7 +401,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
         private void TimerElapsed(object state)
         {
             bool isTimerSynchObjLocked = false;
-            int getNextCallbackMilliseconds = -1;
+            int nextCallbackMilliseconds = -1;
             try
             {
                 // If another callback holds the timer lock after 100 ms, this pass is skipped and
@@ -413,7 +413,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
                     {
                         if (!_doShutdown)
                         {
-                            getNextCallbackMilliseconds = ProcessAllWaiters(DateTime.UtcNow);
+                            nextCallbackMilliseconds = ProcessAllWaiters(DateTime.UtcNow);
                         }
                     }
                     catch (Exception)
@@ -433,7 +433,7 @@ namespace Talrotro.Api.FavoriteFieldsProxyService
                     {
                         if (isTimerSynchObjLocked)
                         {
-                            _timer.Change(getNextCallbackMilliseconds, _lazyCleanupInterval);
+                            _timer.Change(nextCallbackMilliseconds, _lazyCleanupInterval);
                         }
                         else  // callback collision
                         {
